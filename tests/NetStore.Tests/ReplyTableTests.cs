@@ -1,4 +1,5 @@
 using System.Text.Json;
+using CsBase;
 using Microsoft.Data.Sqlite;
 using YunGouOS;
 
@@ -56,8 +57,7 @@ public class ReplyTableTests
         using (var reader = cmd.ExecuteReader())
             while (reader.Read())
                 columns.Add(reader.GetString(0));
-        var names = JsonSerializer.SerializeToNode(Activator.CreateInstance(type), type)!.AsObject()
-            .Select(kv => kv.Key).Where(name => name != "SP");
+        var names = Activator.CreateInstance(type)!.AsJsonObject().Select(kv => kv.Key).Where(name => name != "SP");
         Assert.Equal(names.Order(StringComparer.Ordinal), columns.Order(StringComparer.Ordinal));
     }
 }

@@ -23,9 +23,9 @@ public static class YunGouOSEx
     {
         var jso = notify.AsJsonObject();
         var sign0 = jso.GetSign(notify.SignKeys(), key);
-        // This throws NullReferenceException when "sign" is absent or null. The comparison is
+        // An absent or null "sign" never matches. The comparison is
         // case-sensitive against the upper-case hex that GetSign produces.
-        var sign1 = jso["sign"].ToString();
+        var sign1 = jso["sign"]?.ToString();
         return sign0 == sign1;
     }
     /// <summary>

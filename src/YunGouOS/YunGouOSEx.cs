@@ -22,11 +22,11 @@ public static class YunGouOSEx
     public static bool Verify<T>(this T notify, string key) where T : ISignable
     {
         var jso = notify.AsJsonObject();
-        var sign0 = jso.GetSign(notify.SignKeys(), key);
+        var expected = jso.GetSign(notify.SignKeys(), key);
         // An absent or null "sign" never matches. The comparison is
         // case-sensitive against the upper-case hex that GetSign produces.
-        var sign1 = jso["sign"]?.ToString();
-        return sign0 == sign1;
+        var received = jso["sign"]?.ToString();
+        return expected == received;
     }
     /// <summary>
     /// arrKeys must already be ordinally sorted, and each class's static constructor does that.
@@ -41,13 +41,12 @@ public static class YunGouOSEx
         {
             // JsonNode.ToString on a string node gives the raw text without quotes; on a number
             // node it gives its JSON text.
-            var vv = jso[key]?.ToString();
-            if (string.IsNullOrEmpty(vv))
+            var value = jso[key]?.ToString();
+            if (string.IsNullOrEmpty(value))
                 continue;
-            sb.Append(key + "=").Append(vv + "&");
+            sb.Append(key + "=").Append(value + "&");
         }
         sb.Append("key=" + payKey);
-        var ss = sb.ToString();
-        return MD5.HashData(Encoding.UTF8.GetBytes(ss)).ToHexString().ToUpper();
+        return MD5.HashData(Encoding.UTF8.GetBytes(sb.ToString())).ToHexString().ToUpper();
     }
 }

@@ -113,7 +113,7 @@ public class WXBill
     /// </summary>
     public string? payBank { get; set; }
     /// <summary>
-    /// 支[付方订单号]主键
+    /// 支付方订单号(主键)
     /// </summary>
     public string? payNo { get; set; }
     /// <summary>
